@@ -2,7 +2,6 @@ using EasyStorage.Integration.Common.Modules.Stock.Product;
 using EasyStorage.Integration.Common.Modules.Stock.Shared;
 using EasyStorage.Integration.Common.Shared.ImportEntity;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Stock.Optima;
-using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Export;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.ProductSet.Services.Export;
 using System.Collections.Generic;

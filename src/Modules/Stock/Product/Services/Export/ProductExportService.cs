@@ -98,6 +98,7 @@ namespace EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Se
                                     pm.Knt_Nazwa1
                                 )
                             )
+                            .Distinct()
                             .ToList(),
                         p.Where(pr => pr.TwE_Domyslny)
                             .Select(

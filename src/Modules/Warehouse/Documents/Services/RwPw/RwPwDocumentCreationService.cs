@@ -105,7 +105,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
                     var position = scope.Track<ElementHaMag>((ElementHaMag)positions.AddNew(System.Reflection.Missing.Value));
                     position.TowarID = int.Parse(createDocumentPositionPrediction.ProductReference);
                     position.MagID = warehouse.Mag_MagId;
-                    position.Ilosc = (double)createDocumentPositionPrediction.ProductQuantityToAdjust;
+                    position.Ilosc = (double)createDocumentPositionPrediction.ProductQuantityAdjusted;
                 }
                 // Saves each warehouse's document on its own. The full number is read only after
                 // saving.
