@@ -1,10 +1,12 @@
 using EasyStorage.Common.Infrastructure.Logger;
 using EasyStorage.Integration.Desktop.Worker.Common.Infrastructure;
+using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Configuration.Optima;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Stock.Optima;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Warehouse.Documents.Optima.MM;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Warehouse.Documents.Optima.RwPw;
 using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Database;
 using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Optima;
+using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Configuration;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Db;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Export;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.ProductSet.Services.Export;
@@ -36,6 +38,7 @@ public class RequestHandler
             new OptimaApplicationInstanceServiceFactory(new LoggerService<OptimaApplicationInstance>());
         var comScopeLoggerService = new LoggerService<ComScope>();
 
+        var checkConnectionService = new CheckConnectionService(dbConnectionFactory, optimaApplicationInstanceServiceFactory);
         var stockExportService = new StockExportService(
             new ProductExportService(productDbService), new ProductSetExportService(productDbService));
         var mmDocumentCreationService = new MMDocumentCreationService(
@@ -43,6 +46,7 @@ public class RequestHandler
         var rwPwDocumentCreationService = new RwPwDocumentCreationService(
             warehouseService, productDbService, optimaApplicationInstanceServiceFactory, comScopeLoggerService);
 
+        Add((CheckOptimaConnectionSettings settings) => checkConnectionService.CheckConnection(settings));
         Add((OptimaGetStockItemsForExportSettings settings) => stockExportService.ExportStock(settings));
         Add((OptimaCreateMMDocument document) => mmDocumentCreationService.CreateDocument(document));
         Add((OptimaCreateRwPwDocument document) => rwPwDocumentCreationService.CreateDocument(document));
