@@ -1,12 +1,18 @@
 using EasyStorage.Common.Infrastructure.Logger;
 using EasyStorage.Integration.Desktop.Worker.Common.Infrastructure;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Configuration.Optima;
+using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Purchase.Purchase.Optima;
+using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Sale.Sale.Optima;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Stock.Optima;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Warehouse.Documents.Optima.MM;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Warehouse.Documents.Optima.RwPw;
 using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Database;
 using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Optima;
+using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Administration.Dictionary.ES.Services;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Configuration;
+using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Purchase.Purchase.Services.Export;
+using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Sale.Sale.Services.Export;
+using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Shared.Services.Export;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Db;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Export;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.ProductSet.Services.Export;
@@ -39,6 +45,10 @@ public class RequestHandler
         var comScopeLoggerService = new LoggerService<ComScope>();
 
         var checkConnectionService = new CheckConnectionService(dbConnectionFactory, optimaApplicationInstanceServiceFactory);
+        var documentExportService = new DocumentExportService(
+            dbConnectionFactory, new OptimaESActionDictionaryService(dbConnectionFactory));
+        var purchaseExportService = new PurchaseExportService(documentExportService);
+        var saleExportService = new SaleExportService(documentExportService);
         var stockExportService = new StockExportService(
             new ProductExportService(productDbService), new ProductSetExportService(productDbService));
         var mmDocumentCreationService = new MMDocumentCreationService(
@@ -48,6 +58,9 @@ public class RequestHandler
 
         Add((CheckOptimaConnectionSettings settings) => checkConnectionService.CheckConnection(settings));
         Add((OptimaGetStockItemsForExportSettings settings) => stockExportService.ExportStock(settings));
+        Add((OptimaGetPurchasesForExportSettings settings) => purchaseExportService.ExportPurchasesProducts(settings));
+        Add((OptimaGetSalesForExportSettings settings) => saleExportService.ExportSalesStockItems(settings));
+        Add((OptimaGetSaleReferenceSettings settings) => saleExportService.GetSaleReference(settings));
         Add((OptimaCreateMMDocument document) => mmDocumentCreationService.CreateDocument(document));
         Add((OptimaCreateRwPwDocument document) => rwPwDocumentCreationService.CreateDocument(document));
     }

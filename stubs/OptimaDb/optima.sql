@@ -16,6 +16,12 @@ CREATE TABLE CDN.TwrGrupy (TwG_GIDTyp int NOT NULL, TwG_GIDNumer int NOT NULL, T
 CREATE TABLE CDN.TwrReceptury (TwR_TwrId int NOT NULL REFERENCES CDN.Towary, TwR_SkladnikId int NOT NULL REFERENCES CDN.Towary, TwR_Ilosc numeric(12, 4) NOT NULL);
 CREATE TABLE CDN.DefAtrybuty (DeA_DeAId int PRIMARY KEY, DeA_Kod varchar(50) NOT NULL);
 CREATE TABLE CDN.TwrAtrybuty (TwA_TwrId int NOT NULL REFERENCES CDN.Towary, TwA_DeAId int NOT NULL REFERENCES CDN.DefAtrybuty, TwA_WartoscTxt varchar(255));
+-- The values of a list attribute, and the list values that documents hold.
+CREATE TABLE CDN.DefAtrElem (DAE_DAEId int PRIMARY KEY, DAE_DeAId int NOT NULL REFERENCES CDN.DefAtrybuty, DAE_Wartosc varchar(255) NOT NULL);
+-- TrN_TypDokumentu: 301 FZ, 303 PW, 306 WZ, 307 PZ, 308 RO.
+CREATE TABLE CDN.TraNag (TrN_TrNID int PRIMARY KEY, TrN_TypDokumentu int NOT NULL, TrN_NumerPelny varchar(50) NOT NULL);
+CREATE TABLE CDN.TraElem (TrE_TrEID int PRIMARY KEY, TrE_TrNID int NOT NULL REFERENCES CDN.TraNag, TrE_TwrId int NOT NULL REFERENCES CDN.Towary, TrE_Ilosc numeric(12, 4) NOT NULL);
+CREATE TABLE CDN.DokAtrybuty (DAt_TrNID int NOT NULL REFERENCES CDN.TraNag, DAt_DeAId int NOT NULL REFERENCES CDN.DefAtrybuty, DAt_DAEId int NOT NULL REFERENCES CDN.DefAtrElem);
 CREATE TABLE CDN.Magazyny (Mag_MagId int PRIMARY KEY, Mag_Symbol varchar(20) NOT NULL);
 CREATE TABLE CDN.TwrIlosci (TwI_TwrId int NOT NULL REFERENCES CDN.Towary, TwI_MagId int NOT NULL REFERENCES CDN.Magazyny, TwI_Ilosc numeric(12, 4) NOT NULL);
 
@@ -32,7 +38,15 @@ INSERT INTO CDN.TwrEan VALUES
     (1, '5901234123457', 1), (1, '5901234123464', 0), (1, '5901234123471', 0),
     (2, '5900000000022', 1), (4, '5900000000046', 1), (6, '5900000000060', 1);
 INSERT INTO CDN.TwrReceptury VALUES (5, 1, 2), (5, 2, 2), (6, 1, 1), (6, 4, 1);
-INSERT INTO CDN.DefAtrybuty VALUES (1, 'WMS_ZESTAW_JAKO_TOWAR');
+INSERT INTO CDN.DefAtrybuty VALUES (1, 'WMS_ZESTAW_JAKO_TOWAR'), (2, 'WMS_AKCJA');
 INSERT INTO CDN.TwrAtrybuty VALUES (6, 1, 'TAK'), (5, 1, 'NIE');
 INSERT INTO CDN.Magazyny VALUES (1, 'MAG'), (2, 'SKLEP'), (3, 'HURT');
 INSERT INTO CDN.TwrIlosci VALUES (1, 1, 4), (1, 2, 0), (1, 3, 20), (2, 1, 7.6), (4, 1, 10), (4, 3, 5);
+INSERT INTO CDN.DefAtrElem VALUES (1, 2, 'WYSLIJ'), (2, 2, 'POMIN');
+INSERT INTO CDN.TraNag VALUES
+    (100, 301, 'FZ/1/2026'), (101, 307, 'PZ/1/2026'), (102, 307, 'PZ/2/2026'), (103, 303, 'PW/1/2026'),
+    (104, 306, 'WZ/1/2026'), (105, 308, 'RO/1/2026'), (106, 306, 'WZ/2/2026');
+INSERT INTO CDN.TraElem VALUES
+    (1, 100, 1, 10), (2, 100, 2, 5), (3, 101, 4, 20), (4, 102, 1, 1), (5, 103, 1, 1),
+    (6, 104, 1, 2), (7, 105, 2, 1), (8, 106, 4, 3);
+INSERT INTO CDN.DokAtrybuty VALUES (100, 2, 1), (101, 2, 1), (102, 2, 2), (103, 2, 1), (104, 2, 1), (105, 2, 1);
