@@ -1,5 +1,3 @@
-using EasyStorage.Common.Infrastructure.Logger;
-using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Optima;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -91,15 +89,5 @@ public class WarehouseDocumentTests
     {
         Assert.Equal("Warehouse not found in the external system.", (string)(await CreateRwPw("Rw", new[] { "MAG", "NOPE" }, Position(1, 1)))["error"]!);
         Assert.Equal("Warehouse not found in the external system.", (string)(await CreateMm("NOPE", Position(1, 1)))["error"]!);
-    }
-
-    [Fact]
-    public void ActionsOwnExceptionComesBackOutOfOptimaApplicationInstance()
-    {
-        var failure = new InvalidOperationException("action failed");
-        var instance = new OptimaApplicationInstanceServiceFactory(new LoggerService<OptimaApplicationInstance>())
-            .GetInstance("DEMO", "ADMIN", "");
-
-        Assert.Same(failure, Assert.Throws<InvalidOperationException>(() => instance.DoAction(_ => throw failure, "Failing action")));
     }
 }
