@@ -33,9 +33,13 @@ public class ProductDbService
         string attributeValue,
         List<int>? exactProductIds)
     {
-        var parameters = new DynamicParameters(new { categoryType = (int)GidTypeEnum.ProductCategory });
+        var parameters = new DynamicParameters(new
+        {
+            productType = (int)ProductTypeEnum.Product,
+            categoryType = (int)GidTypeEnum.ProductCategory
+        });
         var productIds = PageOfProductIds(
-            $"p.Twr_Typ = {(int)ProductTypeEnum.Product} AND (p.Twr_Produkt = 0 OR {SetAsProductCondition})",
+            $"p.Twr_Typ = @productType AND (p.Twr_Produkt = 0 OR {SetAsProductCondition})",
             parameters, skip, take, lastImportedProductId, attributeName, attributeValue, exactProductIds);
 
         using var connection = _dbConnectionFactory.Create(connectionString);
