@@ -8,9 +8,9 @@ namespace EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Se
 public class ProductDbService
 {
     /// <summary>
-    /// A product set that carries the set-as-product attribute with its value.
+    /// The product carries the set-as-product attribute with its value.
     /// </summary>
-    private const string SetAsProductCondition = @"p.Twr_Produkt = 1 AND EXISTS (
+    private const string HasSetAsProductAttribute = @"EXISTS (
         SELECT 1 FROM CDN.TwrAtrybuty a JOIN CDN.DefAtrybuty d ON d.DeA_DeAId = a.TwA_DeAId
         WHERE a.TwA_TwrId = p.Twr_TwrId AND d.DeA_Kod = @attributeName AND a.TwA_WartoscTxt = @attributeValue)";
 
@@ -39,7 +39,7 @@ public class ProductDbService
             categoryType = (int)GidTypeEnum.ProductCategory
         });
         var productIds = PageOfProductIds(
-            $"p.Twr_Typ = @productType AND (p.Twr_Produkt = 0 OR {SetAsProductCondition})",
+            $"p.Twr_Typ = @productType AND (p.Twr_Produkt = 0 OR {HasSetAsProductAttribute})",
             parameters, skip, take, lastImportedProductId, attributeName, attributeValue, exactProductIds);
 
         using var connection = _dbConnectionFactory.Create(connectionString);
@@ -68,7 +68,7 @@ public class ProductDbService
     {
         var parameters = new DynamicParameters();
         var productSetIds = PageOfProductIds(
-            $"p.Twr_Produkt = 1 AND NOT ({SetAsProductCondition})",
+            $"p.Twr_Produkt = 1 AND NOT {HasSetAsProductAttribute}",
             parameters, skip, take, lastImportedProductSetId, attributeName, attributeValue,
             exactProductSetId.HasValue ? new List<int> { exactProductSetId.Value } : null);
 
