@@ -140,6 +140,8 @@ namespace EasyStorage.Integration.Desktop.Worker.Optima.Modules.Warehouse.Docume
                                     mmDocumentPosition.TowarID = position.OptimaProductId;
                                     mmDocumentPosition.MagID = sourceWarehouse;
                                     mmDocumentPosition.Ilosc = quantityMoved;
+                                    // Later positions of the same product get only what is left.
+                                    productStock.Stock -= quantityMoved;
                                 }
                             }
 

@@ -219,6 +219,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
                         WarehouseReference = stockInventoryPositionRecord.WarehouseSymbol
                     });
 
+                    stockInventoryPositionRecord.Stock -= quantityToReduce;
                     quantityToReduce = 0;
                 }
                 else //stock in warehouse is not enough to reduce quantity
@@ -232,6 +233,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
                     });
 
                     quantityToReduce -= (int)stockInventoryPositionRecord.Stock;
+                    stockInventoryPositionRecord.Stock -= (int)stockInventoryPositionRecord.Stock;
                 }
             }
         }
