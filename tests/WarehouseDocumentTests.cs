@@ -57,7 +57,7 @@ public class WarehouseDocumentTests
         JToken documents;
         try
         {
-            documents = (await CreateRwPw("Rw", new[] { "MAG", "SKLEP", "HURT" }, Position(1, 10)))["result"]!;
+            documents = (await CreateRwPw("Rw", new[] { "mag", "SKLEP", "HURT" }, Position(1, 10)))["result"]!;
         }
         finally
         {

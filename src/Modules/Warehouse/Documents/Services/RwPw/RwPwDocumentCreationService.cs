@@ -185,8 +185,8 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
             // Stock rows are visited in the order the warehouses were chosen, so earlier
             // warehouses are used up first.
             var stockInventoryPositionRecords = stockInventory
-                .Where(p => p.ProductId == position.OptimaProductId && documentData.WarehousesSymbols.Contains(p.WarehouseSymbol))
-                .OrderBy(p => documentData.WarehousesSymbols.IndexOf(p.WarehouseSymbol))
+                .Where(p => p.ProductId == position.OptimaProductId && documentData.WarehousesSymbols.Contains(p.WarehouseSymbol, StringComparer.OrdinalIgnoreCase))
+                .OrderBy(p => documentData.WarehousesSymbols.FindIndex(s => s.Equals(p.WarehouseSymbol, StringComparison.OrdinalIgnoreCase)))
                 .ToList();
 
             foreach (var stockInventoryPositionRecord in stockInventoryPositionRecords)
