@@ -103,11 +103,11 @@ namespace EasyStorage.Integration.Desktop.Worker.Optima.Modules.Warehouse.Docume
 
                     // The scope tracks every COM object created inside it so they are released
                     // when it is disposed.
-                    using (var _ = new ComScope(_loggerService))
+                    using (var scope = new ComScope(_loggerService))
                     {
-                        var mmDocuments = _.Track((DokumentyHaMag)optimaSession.CreateObject("CDN.DokumentyHaMag"));
-                        var mmDocument = _.Track((DokumentHaMag)mmDocuments.AddNew());
-                        var mmDocumentPositions = _.Track(mmDocument.Elementy);
+                        var mmDocuments = scope.Track((DokumentyHaMag)optimaSession.CreateObject("CDN.DokumentyHaMag"));
+                        var mmDocument = scope.Track((DokumentHaMag)mmDocuments.AddNew());
+                        var mmDocumentPositions = scope.Track(mmDocument.Elementy);
 
                         mmDocument.Rodzaj = 312000;
                         mmDocument.TypDokumentu = 312;
@@ -135,7 +135,7 @@ namespace EasyStorage.Integration.Desktop.Worker.Optima.Modules.Warehouse.Docume
                                 // lines with zero quantity.
                                 if (quantityMoved > 0)
                                 {
-                                    var mmDocumentPosition = _.Track((ElementHaMag)mmDocumentPositions.AddNew());
+                                    var mmDocumentPosition = scope.Track((ElementHaMag)mmDocumentPositions.AddNew());
 
                                     mmDocumentPosition.TowarID = position.OptimaProductId;
                                     mmDocumentPosition.MagID = sourceWarehouse;
