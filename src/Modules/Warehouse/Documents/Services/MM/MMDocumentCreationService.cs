@@ -4,6 +4,7 @@ using EasyStorage.Common.Infrastructure.BusinessErrors.Exceptions;
 using EasyStorage.Common.Infrastructure.Logger;
 using EasyStorage.Integration.Desktop.Worker.Common.Infrastructure;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Stock.Optima;
+using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Enum;
 using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Optima;
 using EasyStorage.Integration.Common.Modules.Warehouse.Documents;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Db;
@@ -110,7 +111,7 @@ namespace EasyStorage.Integration.Desktop.Worker.Optima.Modules.Warehouse.Docume
                         var mmDocumentPositions = scope.Track(mmDocument.Elementy);
 
                         mmDocument.Rodzaj = 312000;
-                        mmDocument.TypDokumentu = 312;
+                        mmDocument.TypDokumentu = (int)DocumentTypeEnum.MM;
                         mmDocument.Bufor = 0;
                         mmDocument.PodID = 1;
                         mmDocument.PodmiotTyp = 1;

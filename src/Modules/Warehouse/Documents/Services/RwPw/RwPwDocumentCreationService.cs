@@ -8,6 +8,7 @@ using EasyStorage.Integration.Common.Modules.Warehouse.Documents;
 using EasyStorage.Integration.Common.Modules.Warehouse.Documents.Enums;
 using EasyStorage.Integration.Desktop.Worker.Common.Infrastructure;
 using EasyStorage.Integration.Desktop.Worker.Common.Messages.Modules.Warehouse.Documents.Optima.RwPw;
+using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Enum;
 using EasyStorage.Integration.Desktop.Worker.Optima.Infrastructure.Optima;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Stock.Product.Services.Db;
 using EasyStorage.Integration.Desktop.Worker.Optima.Modules.Warehouse.Warehouse.Services;
@@ -84,7 +85,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
                 var positions = scope.Track<CDNBase.ICollection>(document.Elementy);
 
                 document.Rodzaj = documentData.DocumentType == ExpenseIncomeDocumentType.Pw ? 303000 : 304000;
-                document.TypDokumentu = documentData.DocumentType == ExpenseIncomeDocumentType.Pw ? 303 : 304;
+                document.TypDokumentu = (int)(documentData.DocumentType == ExpenseIncomeDocumentType.Pw ? DocumentTypeEnum.PW : DocumentTypeEnum.RW);
                 // A null setting counts as true, so the document goes to the buffer unless false
                 // is given explicitly.
                 document.Bufor = documentData.CreateDocumentInBuffer != false ? 1 : 0;
