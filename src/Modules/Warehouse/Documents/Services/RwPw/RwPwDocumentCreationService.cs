@@ -44,7 +44,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
             throw new ExternalIntegrationWarehouseNotFoundException();
         }
 
-        var createDocumentPositionsPredictions = await GetDocumentsPostionsResultsPredictions(documentData);
+        var createDocumentPositionsPredictions = await GetDocumentsPositionsResultsPredictions(documentData);
 
         var createDocumentPositionsPredictionsGroupedByWarehouse = createDocumentPositionsPredictions
             .GroupBy(d => d.WarehouseReference)
@@ -106,7 +106,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
                     var position = scope.Track<ElementHaMag>((ElementHaMag)positions.AddNew(System.Reflection.Missing.Value));
                     position.TowarID = int.Parse(createDocumentPositionPrediction.ProductReference);
                     position.MagID = warehouse.Mag_MagId;
-                    position.Ilosc = (double)createDocumentPositionPrediction.ProductQuantityAdjusted;
+                    position.Ilosc = createDocumentPositionPrediction.ProductQuantityAdjusted;
                 }
                 // Saves each warehouse's document on its own. The full number is read only after
                 // saving.
@@ -160,7 +160,7 @@ public class RwPwDocumentCreationService : IRwPwDocumentCreationService
     /// cover. Example for an issue of 10 with stock A=4, B=0, C=20: A gets 4 of 10, B gets 0 of 6,
     /// C gets 6 of 6.
     /// </summary>
-    private async Task<List<CreateExpenseIncomeDocumentPositionResult>> GetDocumentsPostionsResultsPredictions(OptimaCreateRwPwDocument documentData)
+    private async Task<List<CreateExpenseIncomeDocumentPositionResult>> GetDocumentsPositionsResultsPredictions(OptimaCreateRwPwDocument documentData)
     {
         if (documentData.DocumentType == ExpenseIncomeDocumentType.Pw)
         {
